@@ -235,8 +235,15 @@ namespace UnityEngine
 			parent?.children.Add(this);
 		}
 
-		public Vector3 lossyScale => parent == null ? localScale
-			: new Vector3(parent.lossyScale.x * localScale.x, parent.lossyScale.y * localScale.y, parent.lossyScale.z * localScale.z);
+		public Vector3 lossyScale
+		{
+			get
+			{
+				if (parent == null) return localScale;
+				var scale = parent.lossyScale;
+				return new Vector3(scale.x * localScale.x, scale.y * localScale.y, scale.z * localScale.z);
+			}
+		}
 		public Vector3 position => parent == null ? localPosition : parent.TransformPoint(localPosition);
 
 		public Vector3 TransformPoint(Vector3 point)
