@@ -129,6 +129,8 @@ namespace UnityEngine
 	{
 		readonly List<Component> m_components = new List<Component>();
 
+		GameObject() {}
+
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -184,8 +186,7 @@ namespace UnityEngine
 
 		internal GameObject Clone(Transform parent)
 		{
-			var copy = new GameObject(name) { activeSelf = activeSelf };
-			copy.m_components.Clear();
+			var copy = new GameObject { name = name, activeSelf = activeSelf };
 			foreach (var component in m_components)
 				copy.Attach(component.Copy());
 			copy.transform.SetParent(parent);
