@@ -172,17 +172,14 @@ namespace de.solbevan.ge.Plotter
 				var p0Src = graphDescriptor.points[i-1];
 				var p1Src = graphDescriptor.points[i];
 
-				// Segments are tested per endpoint; only a segment with both ends outside is
-				// dropped whole.
+				// Segments are tested per endpoint; a segment with an end outside is clipped, and
+				// dropped whole only when it misses the range.
 				bool p0OutOfBounds = p0Src.OutOfBounds(dataMin, dataMax);
 				bool p1OutOfBounds = p1Src.OutOfBounds(dataMin, dataMax);
 
-				if(p0OutOfBounds && p1OutOfBounds)
-					continue;
-
 				// clip line segment to match data min/max bounds and avoid expensive full-plot redraw on panning/zooming
-				if(p0OutOfBounds || p1OutOfBounds)
-					MathUtils.LiangBarskyClipToRect(dataMin.x, dataMax.x, dataMin.y, dataMax.y, p0Src, p1Src, out p0Src, out p1Src);
+				if((p0OutOfBounds || p1OutOfBounds) && !MathUtils.LiangBarskyClipToRect(dataMin.x, dataMax.x, dataMin.y, dataMax.y, p0Src, p1Src, out p0Src, out p1Src))
+					continue;
 
 				// from data space to canvas space
 				var p0 = DataSpaceToCanvasSpace(p0Src);

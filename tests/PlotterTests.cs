@@ -116,13 +116,16 @@ public class PlotterTests
 		plotter.showBorders = false;
 		plotter.xLines.AddRange(new[] { -1f, 5, 11 });
 		plotter.AddGraph(Scene.Graph(new Vector2(-5, 5), new Vector2(-1, 5), new Vector2(5, 5)));
+		plotter.AddGraph(Scene.Graph(new Vector2(-1, 8), new Vector2(11, 8)));
 		Host.RunFrame(0.1f);
 
-		// only the grid line at x 5, and the segment from x -1 to 5 clipped where it enters at x 0
+		// only the grid line at x 5, the newer segment from x -1 to 11 clipped at both ends to
+		// x 0..10, and the segment from x -1 to 5 clipped where it enters at x 0
 		var quads = plotter.mesh.quads;
-		Assert.Equal(2, quads.Count);
+		Assert.Equal(3, quads.Count);
 		Assert.Equal(new Vector3(-0.25f, -100), quads[0][0].position);
-		Assert.Equal(new Vector3(-200, 2), quads[1][0].position);
+		Assert.Equal(new[] { new Vector3(-200, 62), new Vector3(200, 62) }, quads[1].Take(2).Select(vertex => vertex.position));
+		Assert.Equal(new Vector3(-200, 2), quads[2][0].position);
 	}
 
 	[Fact]
