@@ -22,11 +22,11 @@ namespace de.solbevan.ge.Plotter
 			{
 				// Continuous following has no real event, so one is built from the mouse position
 				// just to feed PerformPick.
-				PointerEventData tempPatch = new PointerEventData(EventSystem.current)
+				PointerEventData mouseEventData = new PointerEventData(EventSystem.current)
 				{
 					position = Input.mousePosition
 				};
-				PerformPick(tempPatch, out m_lastPickResult);
+				PerformPick(mouseEventData, out m_lastPickResult);
 			}
 		}
 
