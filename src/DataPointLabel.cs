@@ -1,4 +1,3 @@
-using de.solbevan.ge.Plotter;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
